@@ -26,7 +26,7 @@ namespace RentaZo.UpdateRunner
         
         private AutoUpdateForm updateForm;
         private System.ComponentModel.BackgroundWorker updateWorker;
-        private static string pathBegining = "http://updates.example/autoupdate/";
+        private static string pathBegining = System.Configuration.ConfigurationManager.AppSettings["UpdatePath"] ?? "http://updates.example/autoupdate/";
         private static string pathEnding = "/UpdateConfig.xml";
         private List<UpdateSize> sizes = new List<UpdateSize>();
 
