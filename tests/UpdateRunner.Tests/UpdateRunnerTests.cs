@@ -119,11 +119,6 @@ namespace RentaZo.UpdateRunner.Tests
             };
         }
 
-        private static string InstalledVersion()
-        {
-            return File.Exists("ClientUpdateStatus.xml") ? File.ReadAllText("ClientUpdateStatus.xml") : "";
-        }
-
         [Fact]
         public void NoNewerBuildOpensNoWindow()
         {
@@ -151,7 +146,7 @@ namespace RentaZo.UpdateRunner.Tests
         {
             Run("en 1.0.0", Click("btnClose"));
             Assert.Equal(new string[] { "Remind me later" }, clicked);
-            Assert.Contains(">1.0.0<", InstalledVersion());
+            Assert.Contains(">1.0.0<", File.ReadAllText("ClientUpdateStatus.xml"));
             Assert.False(File.Exists("notes-1.0.1.txt"));
         }
 
@@ -162,7 +157,7 @@ namespace RentaZo.UpdateRunner.Tests
             Run("en 1.0.0", Click("btnUpdate"), When("Current version", "btnClose"));
             Assert.Equal(new string[] { "Install updates", "Close" }, clicked);
             Assert.Matches("(?s)Updating to version 1.0.1.*Updating to version 1.0.2.*The updates are installed.\n\nCurrent version: 1.0.2", log);
-            Assert.Contains(">1.0.2<", InstalledVersion());
+            Assert.Contains(">1.0.2<", File.ReadAllText("ClientUpdateStatus.xml"));
             Assert.True(File.Exists("notes-1.0.1.txt") && File.Exists("notes-1.0.2.txt"));
             Assert.False(File.Exists("old.txt") || File.Exists("1.0.2.dif"));
             Assert.True(File.Exists(Path.Combine(root, "kept.txt")));
@@ -174,7 +169,7 @@ namespace RentaZo.UpdateRunner.Tests
         public void CloseOnFinishClosesTheWindowAfterTheInstall()
         {
             Run("en 1.0.0", delegate(Form form) { ((CheckBox)form.Controls["cbCloseOnFinish"]).Checked = true; return true; }, Click("btnUpdate"));
-            Assert.Contains(">1.0.2<", InstalledVersion());
+            Assert.Contains(">1.0.2<", File.ReadAllText("ClientUpdateStatus.xml"));
         }
 
         // Without a client, or when the version does not move on before the last update (no ClientUpdateStatus.xml for the client to read)
@@ -195,7 +190,7 @@ namespace RentaZo.UpdateRunner.Tests
             Run("en 1.0.0", Click("btnUpdate"), When("Updating to version 1.0.1", "btnClose"), When("Current version", "btnClose"));
             Assert.Equal(new string[] { "Install updates", "Cancel", "Close" }, clicked);
             Assert.Contains("The update was cancelled.", log);
-            Assert.DoesNotContain(">1.0.2<", InstalledVersion());
+            Assert.DoesNotContain(">1.0.2<", File.ReadAllText("ClientUpdateStatus.xml"));
         }
     }
 }
