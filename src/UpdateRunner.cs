@@ -150,16 +150,18 @@ namespace RentaZo.UpdateRunner
                     if (updateWorker.CancellationPending)
                     {
                         proc.Kill();
+                        proc.Dispose();
                         args.Result=UpdateResult.Cancelled;
                         return;
                     }
                 }
+                proc.Dispose();
 
                 allSizeCurrent += oneUpdateSize;
                 System.IO.FileInfo fi2 = new System.IO.FileInfo("Temp\\AUClient.exe");
                 if (fi2.Exists)
                 {
-                    while (true)
+                    for (int tries = 1; ; tries++)
                     {
                         try
                         {
@@ -168,7 +170,11 @@ namespace RentaZo.UpdateRunner
                         }
                         catch (Exception e)
                         {
-                            continue;
+                            if (tries == 50)
+                            {
+                                throw;
+                            }
+                            System.Threading.Thread.Sleep(100);
                         }
                     }
                     
@@ -180,11 +186,12 @@ namespace RentaZo.UpdateRunner
                 {
                     Tmp.Delete();
                 }
+                System.Xml.XmlTextReader xmlreader = null;
                 try
                 {
                     fi = new System.IO.DirectoryInfo(Environment.CurrentDirectory).GetFiles("*.dif")[0];
 
-                    System.Xml.XmlTextReader xmlreader = new System.Xml.XmlTextReader(new System.IO.StreamReader(fi.Name));
+                    xmlreader = new System.Xml.XmlTextReader(new System.IO.StreamReader(fi.Name));
                     xmlreader.XmlResolver = null;
 
 
@@ -229,6 +236,13 @@ namespace RentaZo.UpdateRunner
                 }
                 catch (IndexOutOfRangeException ex)
                 {
+                }
+                finally
+                {
+                    if (xmlreader != null)
+                    {
+                        xmlreader.Close();
+                    }
                 }
 
                
@@ -281,7 +295,7 @@ namespace RentaZo.UpdateRunner
         {
 			System.IO.File.Delete("dummy.exe");
             updateForm.LogMessage("");
-            UpdateResult res = (UpdateResult)args.Result;
+            UpdateResult res = args.Error != null ? UpdateResult.Failed : (UpdateResult)args.Result;
             switch (res)
             {
                 case UpdateResult.Cancelled:
@@ -372,10 +386,11 @@ namespace RentaZo.UpdateRunner
         private UpdateSize GetUpdateSize(RentaZoVersion version)
         {
             UpdateSize us = null;
+            System.Net.WebClient client = new System.Net.WebClient();
+            System.IO.Stream updateStream = null;
             try
             {
-                System.Net.WebClient client = new System.Net.WebClient();
-                System.IO.Stream updateStream = client.OpenRead(pathBegining + version.ToString() + pathEnding);
+                updateStream = client.OpenRead(pathBegining + version.ToString() + pathEnding);
                 System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(updateStream);
                 reader.XmlResolver = null;
 
@@ -404,12 +419,18 @@ namespace RentaZo.UpdateRunner
                     }
                 }
                 reader.Close();
-                updateStream.Close();
-                client.Dispose();
             }
             catch (Exception)
             {
                 return null;
+            }
+            finally
+            {
+                if (updateStream != null)
+                {
+                    updateStream.Close();
+                }
+                client.Dispose();
             }
             return us;
         }
@@ -497,16 +518,21 @@ namespace RentaZo.UpdateRunner
             {
                 xmlReader = new System.Xml.XmlTextReader(new System.IO.StreamReader("ClientUpdateStatus.xml"));
                 xmlReader.XmlResolver = null;
-                while ((xmlReader.Name != "ApplicationVersion") && !xmlReader.EOF)
+                try
                 {
-                    xmlReader.Read();
-                }
+                    while ((xmlReader.Name != "ApplicationVersion") && !xmlReader.EOF)
+                    {
+                        xmlReader.Read();
+                    }
                     xmlReader.Read();
                     if (xmlReader.NodeType == System.Xml.XmlNodeType.Text)
                     {
                         ver = xmlReader.Value;
                     }
-                
+                }
+                catch (System.Xml.XmlException)
+                {
+                }
             }
             try
             {
@@ -528,11 +554,12 @@ namespace RentaZo.UpdateRunner
 
             proc.Start();
             proc.WaitForExit();
+            proc.Dispose();
 
             System.IO.FileInfo fi = new System.IO.FileInfo("Temp\\AUClient.exe");
             if (fi.Exists)
             {
-                while (true)
+                for (int tries = 1; ; tries++)
                 {
                     try
                     {
@@ -541,7 +568,11 @@ namespace RentaZo.UpdateRunner
                     }
                     catch (Exception e)
                     {
-                        continue;
+                        if (tries == 50)
+                        {
+                            throw;
+                        }
+                        System.Threading.Thread.Sleep(100);
                     }
                 }
 
@@ -559,11 +590,12 @@ namespace RentaZo.UpdateRunner
 
 
             //régi fájlok törlése
+            System.Xml.XmlTextReader xmlreader = null;
             try
             {
                 fi = new System.IO.DirectoryInfo(Environment.CurrentDirectory).GetFiles("*.dif")[0];
 
-                System.Xml.XmlTextReader xmlreader = new System.Xml.XmlTextReader(new System.IO.StreamReader(fi.Name));
+                xmlreader = new System.Xml.XmlTextReader(new System.IO.StreamReader(fi.Name));
                 xmlreader.XmlResolver = null;
 
 
@@ -607,6 +639,13 @@ namespace RentaZo.UpdateRunner
             }
             catch (IndexOutOfRangeException ex)
             {
+            }
+            finally
+            {
+                if (xmlreader != null)
+                {
+                    xmlreader.Close();
+                }
             }
 
         }

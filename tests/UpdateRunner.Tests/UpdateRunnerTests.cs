@@ -172,16 +172,25 @@ namespace RentaZo.UpdateRunner.Tests
             Assert.Contains(">1.0.2<", File.ReadAllText("ClientUpdateStatus.xml"));
         }
 
-        // Without a client, or when the version does not move on before the last update (no ClientUpdateStatus.xml for the client to read)
+        // Without a client, when the version does not move on before the last update (no ClientUpdateStatus.xml for the client to read),
+        // or when a .dif names an unknown folder type after the client installed 1.0.1
         [Theory]
-        [InlineData("AUClient.exe")]
-        [InlineData("ClientUpdateStatus.xml")]
-        public void FailedInstallLogsTheErrorAndTheCurrentVersion(string missing)
+        [InlineData("AUClient.exe", null, "1.0.0")]
+        [InlineData("ClientUpdateStatus.xml", null, "1.0.0")]
+        [InlineData("unknown.dif", "<files><filedir type=\"Unknown\"><file name=\"a.txt\" path=\"\"/></filedir></files>", "1.0.1")]
+        public void FailedInstallLogsTheErrorAndTheCurrentVersion(string file, string content, string version)
         {
-            File.Delete(missing);
+            if (content == null)
+            {
+                File.Delete(file);
+            }
+            else
+            {
+                File.WriteAllText(file, content);
+            }
             Run("en 1.0.0", Click("btnUpdate"), When("Current version", "btnClose"));
             Assert.Equal(new string[] { "Install updates", "Close" }, clicked);
-            Assert.Contains("An error occurred during the update.\n\nCurrent version: 1.0.0", log);
+            Assert.Contains("An error occurred during the update.\n\nCurrent version: " + version, log);
         }
 
         [Fact]
