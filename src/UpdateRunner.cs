@@ -26,7 +26,7 @@ namespace RentaZo.UpdateRunner
         
         private AutoUpdateForm updateForm;
         private System.ComponentModel.BackgroundWorker updateWorker;
-        private static string pathBegining = System.Configuration.ConfigurationManager.AppSettings["UpdatePath"] ?? "http://updates.example/autoupdate/";
+        private static string pathBeginning = System.Configuration.ConfigurationManager.AppSettings["UpdatePath"] ?? "http://updates.example/autoupdate/";
         private static string pathEnding = "/UpdateConfig.xml";
         private List<UpdateSize> sizes = new List<UpdateSize>();
 
@@ -62,14 +62,14 @@ namespace RentaZo.UpdateRunner
             }
            
             updateForm = new AutoUpdateForm();
-            updateForm.UpdateConfirmed += new AutoUpdateForm.UpdateResultHandler(UpdateConfrmed);
+            updateForm.UpdateConfirmed += new AutoUpdateForm.UpdateResultHandler(UpdateConfirmed);
             updateForm.UpdateDenied += new AutoUpdateForm.UpdateResultHandler(UpdateDenied);
             updateForm.LogMessage(UpdateResourceManager.GetString("AutomaticUpdate.SearchingForUpdates") + "\n");
             GetAvailableUpdates();
             Application.Run(updateForm);            
 		}
 
-        private void UpdateConfrmed()
+        private void UpdateConfirmed()
         {
             updateForm.UpdateDenied -= new AutoUpdateForm.UpdateResultHandler(UpdateDenied);
             updateForm.UpdateDenied += new AutoUpdateForm.UpdateResultHandler(UpdateCanceled);
@@ -364,7 +364,7 @@ namespace RentaZo.UpdateRunner
 
                 RentaZoVersion mqtempVersion = new RentaZoVersion(mqVersion.Major, mqVersion.Minor, mqVersion.Build + 1); //verziószám aktuális+1
                 mqVersion = null;
-                if (CheckPathForUpdate(pathBegining + mqtempVersion.ToString() + pathEnding))
+                if (CheckPathForUpdate(pathBeginning + mqtempVersion.ToString() + pathEnding))
                 {
                     mqVersion = mqtempVersion;
                 }
@@ -390,7 +390,7 @@ namespace RentaZo.UpdateRunner
             System.IO.Stream updateStream = null;
             try
             {
-                updateStream = client.OpenRead(pathBegining + version.ToString() + pathEnding);
+                updateStream = client.OpenRead(pathBeginning + version.ToString() + pathEnding);
                 System.Xml.XmlTextReader reader = new System.Xml.XmlTextReader(updateStream);
                 reader.XmlResolver = null;
 
@@ -456,7 +456,7 @@ namespace RentaZo.UpdateRunner
             bool res=false;
            
 
-            res=CheckPathForUpdate(pathBegining + mqtemp.ToString() + pathEnding);
+            res=CheckPathForUpdate(pathBeginning + mqtemp.ToString() + pathEnding);
            
             return res;
         }
