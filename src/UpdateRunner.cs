@@ -131,21 +131,21 @@ namespace RentaZo.UpdateRunner
                 {
                     System.Threading.Thread.Sleep(100);
                     System.IO.DirectoryInfo di = new System.IO.DirectoryInfo("AutoUpdateFiles");
-                    long lon = Size(di);
-                    if (lon >= thisSoFar)
+                    long downloadedSize = Size(di);
+                    if (downloadedSize >= thisSoFar)
                     {
-                        thisSoFar = lon;
+                        thisSoFar = downloadedSize;
                     }
 
-                    double dbl;
-                    int permil;
-                    dbl = (double)thisSoFar / (double)oneUpdateSize;
-                    permil = (int)(dbl * 100);
+                    double ratio;
+                    int percent;
+                    ratio = (double)thisSoFar / oneUpdateSize;
+                    percent = (int)(ratio * 100);
 
-                    f.Invoke(new SetProgressDelegate(SetCurrentProgress), permil);
-                    dbl = (double)(allSizeCurrent + thisSoFar) / (double)allUpdatesSize;
-                    permil = (int)(dbl * 100);
-                    f.Invoke(new SetProgressDelegate(SetGlobalProgress), permil);
+                    f.Invoke(new SetProgressDelegate(SetCurrentProgress), percent);
+                    ratio = (double)(allSizeCurrent + thisSoFar) / allUpdatesSize;
+                    percent = (int)(ratio * 100);
+                    f.Invoke(new SetProgressDelegate(SetGlobalProgress), percent);
 
                     if (updateWorker.CancellationPending)
                     {
