@@ -18,8 +18,7 @@ namespace RentaZo.UpdateRunner
 
         public override string ToString()
         {
-            string ret= Major.ToString() + "." + Minor.ToString() + "."+ Build.ToString() ;
-            return ret;
+            return Major.ToString() + "." + Minor.ToString() + "."+ Build.ToString() ;
         }
 	}
 }

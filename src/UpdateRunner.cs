@@ -450,15 +450,9 @@ namespace RentaZo.UpdateRunner
 
         private bool CheckForUpdates()
         {
-            RentaZoVersion mqVersion = new RentaZoVersion(origMqVersion.Major, origMqVersion.Minor, origMqVersion.Build); //verziószám aktuális
-            RentaZoVersion mqtemp= new RentaZoVersion(mqVersion.Major, mqVersion.Minor, mqVersion.Build + 1); //verziószám aktuális+1
-           
-            bool res=false;
-           
+            RentaZoVersion mqtemp= new RentaZoVersion(origMqVersion.Major, origMqVersion.Minor, origMqVersion.Build + 1); //verziószám aktuális+1
 
-            res=CheckPathForUpdate(pathBeginning + mqtemp.ToString() + pathEnding);
-           
-            return res;
+            return CheckPathForUpdate(pathBeginning + mqtemp.ToString() + pathEnding);
         }
 
         private bool CheckPathForUpdate(string path)
